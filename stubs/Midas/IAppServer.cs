@@ -1,0 +1,17 @@
+// Stand-in for the MIDAS IAppServer interface of the desktop program's data-access type library,
+// whose interop assembly the desktop side provides. Only the members that KNmFuela implements.
+using System;
+
+namespace Midas
+{
+    public interface IAppServer
+    {
+        Object AS_ApplyUpdates(String ProviderName, Object Delta, Int32 MaxErrors, out Int32 ErrorCount, ref Object OwnerData);
+        Object AS_GetRecords(String ProviderName, Int32 Count, out Int32 RecsOut, Int32 Options, String CommandText, ref Object Params, ref Object OwnerData);
+        Object AS_DataRequest(String ProviderName, Object Data);
+        Object AS_GetProviderNames();
+        Object AS_GetParams(String ProviderName, ref Object OwnerData);
+        Object AS_RowRequest(String ProviderName, Object Row, Int32 RequestType, ref Object OwnerData);
+        void AS_Execute(String ProviderName, String CommandText, ref Object Params, ref Object OwnerData);
+    }
+}
