@@ -35,7 +35,7 @@ namespace KNmFuelaBD.Tests
 
         public void Dispose()
         {
-            host.Abort();
+            host.Close();
         }
 
         private Int32 Ingresar(String usuario)
@@ -44,11 +44,12 @@ namespace KNmFuelaBD.Tests
         }
 
         /// <summary>
-        /// Drops the session: the host closes and a new one opens on the same port.
+        /// Drops the session: the host closes and a new one opens on the same port. Close, not
+        /// Abort: under Mono, Abort can leave an accept running that ends the test process.
         /// </summary>
         private void Reiniciar()
         {
-            host.Abort();
+            host.Close();
             host = ServidorKNmFuela.Abrir(puerto);
         }
 
