@@ -218,8 +218,9 @@ namespace KNmFuelaBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Replaces the channel without closing the previous one. Every later call goes through
-            // this new channel.
+            // Aborts the previous channel, which may have failed, and replaces it. Every later call
+            // goes through this new channel.
+            if (com != null) ((IClientChannel)com).Abort();
             com = (new ServiceWrapper<IKNmFuelaWCF>(valueA, valueB)).Channel;
         }
 
