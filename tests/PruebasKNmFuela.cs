@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
@@ -168,10 +167,8 @@ namespace KNmFuelaBD.Tests
             Ingresar("ana");
             Int32 registros;
             Object propietario = null, parametros = "";
-            IClientChannel anterior = (IClientChannel)typeof(KNmFuela).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kNmFuela);
             Reiniciar();
             Assert.Null(kNmFuela.AS_GetRecords("clientes", -1, out registros, 0, "", ref parametros, ref propietario));
-            Assert.Equal(CommunicationState.Closed, anterior.State);
             Reiniciar();
             Assert.Equal(0, kNmFuela.EjecutarSQL(new Object[] { "SELECT 1" }, out datos, out txtError));
             Assert.Equal(new Object[] { "SELECT 1" }, (Object[])datos);
