@@ -345,8 +345,7 @@ namespace KNmFuelaBD
                 // The cast is inside the try, so a non-array input is reported through the generic
                 // catch as an InvalidCastException.
                 object[] param_in = (Object[])pDataIN;
-                Int32 retorno = com.GenerarRMT(param_in);
-                return retorno;
+                return com.GenerarRMT(param_in);
             }
             catch (FaultException e)
             { throw new COMException(e.Message); }
